@@ -1,0 +1,8 @@
+namespace QuaraNo.Cms.FileStorage;
+
+/// <summary>
+/// Filestorage ownership role view model
+/// </summary>
+public class FileStorageOwnershipRoleViewModel : FileStorageOwnershipRoleModel
+{
+}
