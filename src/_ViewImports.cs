@@ -1,5 +1,5 @@
-global using QuaraNo.Cms.FileStorage.Api.Common;
-global using static QuaraNo.Cms.FileStorage.Api.Common.RequestContextExtender;
+global using QuaraNo.Cms.FileStorage.Common;
+global using static QuaraNo.Cms.FileStorage.Common.RequestContextExtender;
 global using QuaraNo.Cms;
 global using QuaraNo.Cms.Html;
 global using QuaraNo.Cms.Portal;

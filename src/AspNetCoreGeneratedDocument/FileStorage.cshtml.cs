@@ -101,9 +101,9 @@ namespace AspNetCoreGeneratedDocument
                     // elements.
                     WriteLiteral("\");\n                                    return false;\n                                }\n\n                                onSucces(request.response);\n                            });\n                        },\n                        replaceFlexRowsStyling: function ($ul, id, autoload, template) {\n                            let styleId = autoload.options.flexrowStyleId || \"flexrow_{0}\".format(id);\n                            let $style = $(\"#\" + styleId).empty();\n                            let style = autoload.renderFlexrowsStyle(\"#\" + id, template);\n\n                            if (!$style || $style.length === 0) {\n                                $ul.before($style = $(`<style/>`).attr(\"id\", styleId));\n                            }\n                            $style.text(style);\n                        },\n                        autoload: null,\n                        template: null,\n                        fill: function (response) {\n                            let autoload,\n   ");
                     WriteLiteral("                             write = (response.Data.Access || \"");
-                    Write(global::QuaraNo.Cms.FileStorage.Api.Entities.FileStorageAccess.None);
+                    Write(global::QuaraNo.Cms.FileStorage.Entities.FileStorageAccess.Denied);
                     WriteLiteral("\") === \"");
-                    Write(global::QuaraNo.Cms.FileStorage.Api.Entities.FileStorageAccess.Write);
+                    Write(global::QuaraNo.Cms.FileStorage.Entities.FileStorageAccess.Write);
                     // Write access is a string comparison, and a response without Access counts as
                     // None. The add, upload, delete and purge buttons stay disabled unless Access
                     // equals the Write name exactly. Admin must be literally true to show the
@@ -189,9 +189,9 @@ namespace AspNetCoreGeneratedDocument
                     // data.NodeType must arrive as that exact name. A click on a directory
                     // navigates into it and pushes state. Node types other than directory and file
                     // get neither a click handler nor an icon.
-                    Write(global::QuaraNo.Cms.FileStorage.Api.Entities.eFileStorageNodeType.eDIRECTORY.ToString());
+                    Write(global::QuaraNo.Cms.FileStorage.Entities.eFileStorageNodeType.Dir.ToString());
                     WriteLiteral("\":\n                                    $li.addClass(\"dir\")\n                                        .addClass(\"clickable\")\n                                        .setClick(function (event) {\n                                            let data = $(this).dataSource();\n                                            navigation.navigateToNode(data, true);\n                                        });\n                                    $span.prepend(\"<i class=\'icon-folder-empty\'/>\");\n                                    break;\n                                case \"");
-                    Write(global::QuaraNo.Cms.FileStorage.Api.Entities.eFileStorageNodeType.eFILE.ToString());
+                    Write(global::QuaraNo.Cms.FileStorage.Entities.eFileStorageNodeType.File.ToString());
                     // When the host form has an "onSelect" handler, a click on a file row goes to
                     // that handler with the row's data and the default action is skipped, because
                     // trigger returns the jQuery set, which is truthy. Only without such a handler
@@ -214,9 +214,9 @@ namespace AspNetCoreGeneratedDocument
                     // Without settings or ActionOnClickFile the value defaults to AttachFile. Only
                     // ShowDetails opens the details form; every other value, AttachFile included,
                     // downloads the file.
-                    Write(global::QuaraNo.Cms.FileStorage.Api.Common.FileStorageViewSettings.FileNodeClickAction.AttachFile.ToString());
+                    Write(global::QuaraNo.Cms.FileStorage.Common.FileStorageViewSettings.FileNodeClickAction.Download.ToString());
                     WriteLiteral("\") {\n                                case \"");
-                    Write(global::QuaraNo.Cms.FileStorage.Api.Common.FileStorageViewSettings.FileNodeClickAction.ShowDetails.ToString());
+                    Write(global::QuaraNo.Cms.FileStorage.Common.FileStorageViewSettings.FileNodeClickAction.Details.ToString());
                     WriteLiteral("\":\n                                    overview.onClickDetails($li);\n                                    break;\n                                default:\n                                    overview.onDownload($li);\n                                    break;\n                            }\n                        },\n                        onDownload: function ($li) {\n                            let data = $li.dataSource();\n\n                            app.ajax({\n                                url: \"");
                     // Download takes two steps: the server is asked for the file, and its Redirect
                     // value is handed to app.downloadInlineOrAttached.
@@ -243,7 +243,7 @@ namespace AspNetCoreGeneratedDocument
                     // load of this list. The flexrow layout is what replaceFlexRowsStyling builds
                     // styles for. The Name and Date widths, 75 and 25, add up to 100. The
                     // semicolon written next ends the statement this produces.
-                    Write(Html.AutoLoadMoreForm<global::QuaraNo.Cms.FileStorage.Api.Common.SimpleFileStorageNodeModel>(item => new global::Microsoft.AspNetCore.Mvc.Razor.HelperResult(async(__razor_template_writer) => { PushWriter(__razor_template_writer); WriteLiteral("$ul"); PopWriter(); })).InitialLoad(false).AddHeader(false).SetLayout(global::QuaraNo.Cms.Html.AutoloadMoreLayout.Flexrow).AddHoverMenu("Show details", "icon-ellipsis-vert", item => new global::Microsoft.AspNetCore.Mvc.Razor.HelperResult(async(__razor_template_writer) => { PushWriter(__razor_template_writer); WriteLiteral("overview.onClickDetails"); PopWriter(); })).AddTemplate(c => c.Name, "Name", width: 75, null, null, null, null, null, null, false, "150px").AddTemplate(c => c.DateModified, "Date", width: 25, displayTextAlign: global::QuaraNo.Cms.CssAlign.right, valueType: global::QuaraNo.Cms.Html.AutoLoadMoreTemplateValueType.DateModified).OnRenderViewDone(item => new global::Microsoft.AspNetCore.Mvc.Razor.HelperResult(async(__razor_template_writer) => { PushWriter(__razor_template_writer); WriteLiteral("overview.onRenderViewDone"); PopWriter(); })).Render());
+                    Write(Html.AutoLoadMoreForm<global::QuaraNo.Cms.FileStorage.SimpleFileStorageNodeModel>(item => new global::Microsoft.AspNetCore.Mvc.Razor.HelperResult(async(__razor_template_writer) => { PushWriter(__razor_template_writer); WriteLiteral("$ul"); PopWriter(); })).InitialLoad(false).AddHeader(false).SetLayout(global::QuaraNo.Cms.Html.AutoloadMoreLayout.Flexrow).AddHoverMenu("Show details", "icon-ellipsis-vert", item => new global::Microsoft.AspNetCore.Mvc.Razor.HelperResult(async(__razor_template_writer) => { PushWriter(__razor_template_writer); WriteLiteral("overview.onClickDetails"); PopWriter(); })).AddTemplate(c => c.Name, "Name", width: 75, null, null, null, null, null, null, false, "150px").AddTemplate(c => c.DateModified, "Date", width: 25, displayTextAlign: global::QuaraNo.Cms.CssAlign.right, valueType: global::QuaraNo.Cms.Html.AutoLoadMoreTemplateValueType.DateModified).OnRenderViewDone(item => new global::Microsoft.AspNetCore.Mvc.Razor.HelperResult(async(__razor_template_writer) => { PushWriter(__razor_template_writer); WriteLiteral("overview.onRenderViewDone"); PopWriter(); })).Render());
                     WriteLiteral(";\n\n");
                     // Until the first folder response arrives, the action buttons stay disabled
                     // and the permissions button hidden; fill then sets them from Access and

@@ -12,8 +12,9 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Razor.Runtime.TagHelpers;
     using QuaraNo.Cms;
     using QuaraNo.Cms.FileStorage;
-    using QuaraNo.Cms.FileStorage.Api.Common;
+    using QuaraNo.Cms.FileStorage.Common;
     using QuaraNo.Cms.FileStorage.Controllers;
+    using QuaraNo.Cms.FileStorage.Entities;
     using QuaraNo.Cms.Html;
     #line hidden
     #nullable restore
@@ -21,7 +22,7 @@ namespace AspNetCoreGeneratedDocument
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorSourceChecksumAttribute(@"Sha256", @"676321d64c8f0bc01c422e644f7952284e47b8e9c63b7902fddcfad5df51079b", @"/FileStorage/Views/FileStorage/Forms/FileStorageDetails.cshtml")]
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorSourceChecksumAttribute(@"Sha256", @"8a3a3d72c37e6411425b015a369f6e45d314f63cb6794feb8e0fc192fff2027b", @"/FileStorage/Views/_ViewImports.cshtml")]
     [global::System.Runtime.CompilerServices.CreateNewOnMetadataUpdateAttribute]
-    internal sealed class FileStorage_Views_FileStorage_Forms_FileStorageDetails : global::Microsoft.AspNetCore.Mvc.Razor.RazorPage<global::QuaraNo.Cms.FileStorage.Api.Common.SimpleFileStorageNodeModel>
+    internal sealed class FileStorage_Views_FileStorage_Forms_FileStorageDetails : global::Microsoft.AspNetCore.Mvc.Razor.RazorPage<global::QuaraNo.Cms.FileStorage.SimpleFileStorageNodeModel>
     {
         private global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperExecutionContext __tagHelperExecutionContext;
         private string __tagHelperStringValueBuffer;
@@ -111,16 +112,6 @@ namespace AspNetCoreGeneratedDocument
                         <li class=""separator""></li>
                         
                         <li>");
-                Write(Html.CmsLabelFor(m => m.SemVersion));
-                WriteLiteral("<span>");
-                Write(Html.CmsSpanControl(m => m.SemVersion));
-                WriteLiteral("</span></li>\n                        <li>");
-                Write(Html.CmsLabelFor(m => m.DatePublished));
-                WriteLiteral("<span>");
-                // data_type becomes a data-type="datetime" attribute. The date and time script can
-                // then find the spans that hold timestamps.
-                Write(Html.CmsSpan(m => m.DatePublished, new { @class = "control", data_type = "datetime" }));
-                WriteLiteral("</span></li>\n                        <li>");
                 Write(Html.CmsLabelFor(m => m.Description));
                 WriteLiteral("<span>");
                 Write(Html.CmsTextarea(m => m.Description));
@@ -177,14 +168,14 @@ namespace AspNetCoreGeneratedDocument
                     // missing Access value falls back to the Denied member name, so any value
                     // other than Write or Read disables every button except close.
                     WriteLiteral("), \"error\");\n                            return false;\n                        }\n\n                        $form.trigger(\"close\", [true]);\n                    });\n                });\n            });\n\n            $form.on(\"change\", function (event) {\n                const data = $form.formHandler().serialize();\n\n                switch (data.Access || \'");
-                    // The case labels come from nameof, so renaming a SimpleFileStorageAccess
+                    // The case labels come from nameof, so renaming a FileStorageAccess
                     // member changes the strings compared here. The serialized Access value must
                     // carry the same member name text.
-                    Write(nameof(SimpleFileStorageAccess.Denied));
+                    Write(nameof(FileStorageAccess.Denied));
                     WriteLiteral("\') {\n                    case \'");
-                    Write(nameof(SimpleFileStorageAccess.Write));
+                    Write(nameof(FileStorageAccess.Write));
                     WriteLiteral("\':\n                        $form.find(\"#bttnDelete, #bttnRename, #bttnDownload, #bttnClose\").removeClass(\"disabled\");\n                        break;\n                    case \'");
-                    Write(nameof(SimpleFileStorageAccess.Read));
+                    Write(nameof(FileStorageAccess.Read));
                     WriteLiteral("\':\n                        $form.find(\"#bttnDownload, #bttnClose\").removeClass(\"disabled\");\n                        $form.find(\"#bttnDelete, #bttnRename\").addClass(\"disabled\");\n                        break;\n                    default:\n                        $form.find(\"#bttnClose\").removeClass(\"disabled\");\n                        $form.find(\"#bttnDelete, #bttnRename, #bttnDownload\").addClass(\"disabled\");\n                        break;\n                }\n            });\n        });\n    ");
                 }
                 );
@@ -238,7 +229,7 @@ namespace AspNetCoreGeneratedDocument
         [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
         public global::Microsoft.AspNetCore.Mvc.Rendering.IJsonHelper Json { get; private set; }
         [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
-        public global::Microsoft.AspNetCore.Mvc.Rendering.IHtmlHelper<global::QuaraNo.Cms.FileStorage.Api.Common.SimpleFileStorageNodeModel> Html { get; private set; }
+        public global::Microsoft.AspNetCore.Mvc.Rendering.IHtmlHelper<global::QuaraNo.Cms.FileStorage.SimpleFileStorageNodeModel> Html { get; private set; }
         private static readonly global::Microsoft.AspNetCore.Razor.TagHelpers.TagHelperAttribute __tagHelperAttribute_0 = new global::Microsoft.AspNetCore.Razor.TagHelpers.TagHelperAttribute("type", "text/javascript", global::Microsoft.AspNetCore.Razor.TagHelpers.HtmlAttributeValueStyle.DoubleQuotes);
         /// <summary>
         /// This class attribute is attached to the form element. It is separate from the "disabled"

@@ -10,8 +10,8 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Mvc.ViewFeatures;
     using QuaraNo.Cms;
     using QuaraNo.Cms.Html;
-    using QuaraNo.Cms.FileStorage.Api.Common;
-    using QuaraNo.Cms.FileStorage.Api.Entities;
+    using QuaraNo.Cms.FileStorage.Common;
+    using QuaraNo.Cms.FileStorage.Entities;
     using QuaraNo.Cms.FileStorage.Controllers;
     #nullable restore
     #line 1 "H:\SourcePortable\Projects\_cms\QuaraNo.Cms\FileStorage\Views\FileStorage\Forms\PermissionsDetails.cshtml"
@@ -27,7 +27,7 @@ namespace AspNetCoreGeneratedDocument
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemMetadataAttribute("Identifier", "/FileStorage/Views/FileStorage/Forms/PermissionsDetails.cshtml")]
     [global::System.Runtime.CompilerServices.CreateNewOnMetadataUpdateAttribute]
     #nullable restore
-    internal sealed class FileStorage_Views_FileStorage_Forms_PermissionsDetails : global::Microsoft.AspNetCore.Mvc.Razor.RazorPage<QuaraNo.Cms.FileStorage.Api.Common.SimpleFileStoragePermissionsModel>
+    internal sealed class FileStorage_Views_FileStorage_Forms_PermissionsDetails : global::Microsoft.AspNetCore.Mvc.Razor.RazorPage<QuaraNo.Cms.FileStorage.SimpleFileStoragePermissionsModel>
     #nullable disable
     {
         #line hidden
@@ -73,7 +73,7 @@ namespace AspNetCoreGeneratedDocument
             // The inline script needs jQuery ($) and the CMS client helpers (dataSource,
             // formHandler, setClick, app.alertBox), so both are declared as requirements of this
             // view.
-            Write(Html.RequiresScript(eClientScript.JQUERY));
+            Write(Html.RequiresScript(eClientScript.JQuery));
 
 #line default
 #line hidden
@@ -301,7 +301,7 @@ namespace AspNetCoreGeneratedDocument
         public global::Microsoft.AspNetCore.Mvc.Rendering.IJsonHelper Json { get; private set; } = default!;
 
         [global::Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInjectAttribute]
-        public global::Microsoft.AspNetCore.Mvc.Rendering.IHtmlHelper<QuaraNo.Cms.FileStorage.Api.Common.SimpleFileStoragePermissionsModel> Html { get; private set; } = default!;
+        public global::Microsoft.AspNetCore.Mvc.Rendering.IHtmlHelper<QuaraNo.Cms.FileStorage.SimpleFileStoragePermissionsModel> Html { get; private set; } = default!;
         #nullable disable
     }
 }

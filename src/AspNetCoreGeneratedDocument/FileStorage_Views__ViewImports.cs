@@ -16,21 +16,20 @@ namespace AspNetCoreGeneratedDocument
     #nullable disable
     #nullable restore
     #line 3 "H:\SourcePortable\Projects\_cms\QuaraNo.Cms\FileStorage\Views\_ViewImports.cshtml"
-    using QuaraNo.Cms.FileStorage.Api.Common;
+    using QuaraNo.Cms.FileStorage.Common;
 
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 4 "H:\SourcePortable\Projects\_cms\QuaraNo.Cms\FileStorage\Views\_ViewImports.cshtml"
-    using QuaraNo.Cms.FileStorage.Api.Entities;
+    using QuaraNo.Cms.FileStorage.Entities;
 
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 5 "H:\SourcePortable\Projects\_cms\QuaraNo.Cms\FileStorage\Views\_ViewImports.cshtml"
-    using QuaraNo.Cms.FileStorage.Api.Exceptions;
 
     #line default
     #line hidden
@@ -44,21 +43,18 @@ namespace AspNetCoreGeneratedDocument
     #nullable disable
     #nullable restore
     #line 7 "H:\SourcePortable\Projects\_cms\QuaraNo.Cms\FileStorage\Views\_ViewImports.cshtml"
-    using QuaraNo.Cms.FileStorage.Helpers;
 
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 8 "H:\SourcePortable\Projects\_cms\QuaraNo.Cms\FileStorage\Views\_ViewImports.cshtml"
-    using QuaraNo.Cms.FileStorage.Services;
 
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 9 "H:\SourcePortable\Projects\_cms\QuaraNo.Cms\FileStorage\Views\_ViewImports.cshtml"
-    using QuaraNo.Cms.FileStorage.Forms;
 
     #line default
     #line hidden

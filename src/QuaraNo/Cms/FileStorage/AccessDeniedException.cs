@@ -21,4 +21,12 @@ public class AccessDeniedException : Exception
     public AccessDeniedException(uint? FkNode) : base($"Access denied on node {FkNode}")
     {
     }
+
+    /// <summary>
+    /// Init with the node entity
+    /// </summary>
+    /// <param name="entity"></param>
+    public AccessDeniedException(FileStorageEntity? entity) : this(entity?.Id)
+    {
+    }
 }

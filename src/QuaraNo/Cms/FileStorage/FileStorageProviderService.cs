@@ -9,7 +9,6 @@ using QuaraNo.Cms.Common;
 using QuaraNo.Cms.Entities;
 using QuaraNo.Cms.Session;
 using QuaraNo.Common.Caching;
-using QuaraNo.Common.Collections;
 using QuaraNo.Orm;
 using QuaraNo.Orm.Entities;
 using QuaraNo.Cms.Extensions.RequestContext;
@@ -317,7 +316,7 @@ namespace QuaraNo.Cms.FileStorage
 
     public virtual List<FileStorageEntity> List(EntityHelper entityHelper, CmsRequestContext requestContext)
     {
-      return List(entityHelper, requestContext, null);
+      return List(entityHelper, requestContext, (uint?)null);
     }
     public virtual List<FileStorageEntity> List(EntityHelper entityHelper, CmsRequestContext requestContext, uint? fkNode)
     {

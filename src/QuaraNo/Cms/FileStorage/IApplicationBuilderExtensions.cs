@@ -1,6 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using QuaraNo.Cms.Entities;
-using QuaraNo.Cms.FileStorage.Api.Common;
+using QuaraNo.Cms.FileStorage.Common;
 using QuaraNo.Cms.Portal;
 
 namespace QuaraNo.Cms.FileStorage

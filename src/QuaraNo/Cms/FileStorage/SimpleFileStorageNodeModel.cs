@@ -31,6 +31,9 @@ namespace QuaraNo.Cms.FileStorage
 		[FileStorageField(FileStorageIndex.Name)]
 		public string Name { get; set; }
 
+		[FileStorageField(FileStorageIndex.Description)]
+		public string Description { get; set; }
+
 		[MimetypeField(MimetypeFieldIndex.Description)]
 		public string Mimetype { get; set; }
 

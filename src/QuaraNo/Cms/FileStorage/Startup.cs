@@ -4,7 +4,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using QuaraNo.Cms.FileStorage;
-using QuaraNo.Cms.FileStorage.Api.Common;
+using QuaraNo.Cms.FileStorage.Common;
 using QuaraNo.Cms.Portal;
 using QuaraNo.Common.MessageBroker;
 

@@ -6,9 +6,9 @@ using QuaraNo.Cms.Common;
 using QuaraNo.Cms.Controllers;
 using QuaraNo.Cms.Download;
 using QuaraNo.Cms.Entities;
-using QuaraNo.Cms.FileStorage.Api.Common;
-using QuaraNo.Cms.FileStorage.Api.Entities;
-using QuaraNo.Cms.FileStorage.Api.Extensions;
+using QuaraNo.Cms.FileStorage.Common;
+using QuaraNo.Cms.FileStorage.Entities;
+using QuaraNo.Cms.FileStorage.Extensions;
 using QuaraNo.Cms.Portal;
 using QuaraNo.Cms.Portal.Controllers;
 using QuaraNo.Cms.Session;
@@ -538,7 +538,7 @@ namespace QuaraNo.Cms.FileStorage.Controllers
         public virtual IActionResult SettingsGet()
         {
             VerboseResponseResult<FileStorageViewSettings?> response = this.CreateResponse<FileStorageViewSettings?>();
-            response.Data = this.KeyValueStoreHelper.Deserialize<QuaraNo.Cms.FileStorage.Api.Common.FileStorageViewSettings>(SettingsStorageKey);
+            response.Data = this.KeyValueStoreHelper.Deserialize<QuaraNo.Cms.FileStorage.Common.FileStorageViewSettings>(SettingsStorageKey);
             response.Succes = true;
 
             return this.Json(response);
@@ -583,7 +583,7 @@ namespace QuaraNo.Cms.FileStorage.Controllers
         public IActionResult PermissionsNew([FromBody] SimpleFileStoragePermissionsViewModel model)
         {
             var result = this.CreateResponse<SimpleFileStoragePermissionsViewModel>();
-            if(this.FileStorageService.ValidateAccess(this.RequestContext, model.FkNode) != FileStorageAccess.ModifyRights)
+            if(this.FileStorageService.ValidateAccess(this.RequestContext, model.FkNode) != FileStorageAccess.Write)
             {
                 throw new QuaraNo.Cms.Common.NotAuthorizedException();
             }

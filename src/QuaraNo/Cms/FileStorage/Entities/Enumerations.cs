@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using QuaraNo.Cms.FileStorage.Entities.Interfaces;
 using QuaraNo.Orm.Entities;
 
 namespace QuaraNo.Cms.FileStorage.Entities

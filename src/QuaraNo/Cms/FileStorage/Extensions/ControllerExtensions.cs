@@ -5,8 +5,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using System;
 using QuaraNo.Cms.Controllers;
-using QuaraNo.Cms.FileStorage.Api.Common;
-using QuaraNo.Cms.FileStorage.Api.Entities;
+using QuaraNo.Cms.FileStorage.Common;
+using QuaraNo.Cms.FileStorage.Entities;
 using QuaraNo.Cms.Portal.Controllers;
 using QuaraNo.Orm.Entities;
 

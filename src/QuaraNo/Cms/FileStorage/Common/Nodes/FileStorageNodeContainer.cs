@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuaraNo.Cms.FileStorage.Entities;
 using QuaraNo.Orm.Entities;
+using QuaraNo.Common.Extensions;
 
 namespace QuaraNo.Cms.FileStorage.Common.Nodes
 {

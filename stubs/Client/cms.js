@@ -1,0 +1,1 @@
+/* Stand-in for the portal client library: see README. */
