@@ -1,0 +1,69 @@
+using System.Net.Http.Headers;
+using System.Text;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using QuaraNo.Cms.FileStorage;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace QuaraNo.Cms.FileStorage.Tests;
+
+/// <summary>The program in-process, on its own database and storage folder.</summary>
+public class PortalFactory : WebApplicationFactory<Program>
+{
+    public readonly string Root = Directory.CreateTempSubdirectory("filestorage-tests").FullName;
+
+    public string StorageFolder => Path.Combine(Root, "private", "FileStorage");
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(new Dictionary<string, string>
+        {
+            ["Database"] = Path.Combine(Root, "test.db"),
+            ["PrivateStoragePath"] = Path.Combine(Root, "private"),
+        }));
+    }
+
+    /// <summary>A client over HTTPS, signed in as the account (none: anonymous).</summary>
+    public HttpClient SignedIn(string account)
+    {
+        var client = CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost"), AllowAutoRedirect = false });
+        client.DefaultRequestHeaders.Add("X-Requested-With", "XMLHttpRequest");
+        if (account != null)
+        {
+            var response = client.PostAsync("/Account/SignIn", new FormUrlEncodedContent(new Dictionary<string, string> { ["account"] = account })).Result;
+            Assert.Equal(System.Net.HttpStatusCode.Redirect, response.StatusCode);
+        }
+        return client;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        try { Directory.Delete(Root, true); } catch (IOException) { }
+    }
+}
+
+public static class ClientExtensions
+{
+    /// <summary>Posts the body as JSON to a FileStorage action and reads the JSON answer.</summary>
+    public static JObject Call(this HttpClient client, string action, object body = null)
+    {
+        var response = client.PostAsync("/FileStorage/" + action, new StringContent(JsonConvert.SerializeObject(body ?? new { }), Encoding.UTF8, "application/json")).Result;
+        return JObject.Parse(response.Content.ReadAsStringAsync().Result);
+    }
+
+    /// <summary>Uploads a file through UploadTempFile and gives the upload to hand on.</summary>
+    public static JToken Upload(this HttpClient client, string filename, byte[] bytes)
+    {
+        var form = new MultipartFormDataContent();
+        var file = new ByteArrayContent(bytes);
+        file.Headers.ContentType = MediaTypeHeaderValue.Parse("application/octet-stream");
+        form.Add(file, "FileUpload", filename);
+        var response = client.PostAsync("/FileStorage/UploadTempFile", form).Result;
+        return JObject.Parse(response.Content.ReadAsStringAsync().Result)["Data"][0];
+    }
+}
