@@ -169,12 +169,12 @@ namespace QuaraNo.Cms.FileStorage.Controllers
                     }
                 }
 
-                result.Data = this.FileStorageService.GetDirectoryContent(this.RequestContext, helper, model.FkNode);
+                result.Data = this.FileStorageService.GetDirectoryContent(this.RequestContext, helper, selectedNode);
                 result.Succes = result.Data != null;
 
                 result.FormData = result.Succes ? new
                 {
-                    breadcrumb = selectedNode.HasValue ? this.FileStorageService.DirectoryNodes.GetPath(selectedNode.Value)?.Select(n => new { Key = n.FkNode, Value = n.Name }) : null,
+                    Path = selectedNode.HasValue ? this.FileStorageService.DirectoryNodes.GetPath(selectedNode.Value)?.Select(n => new { n.FkNode, n.Name }) : null,
                 } : null;
 
                 return this.Json(result);
