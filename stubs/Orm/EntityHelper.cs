@@ -34,7 +34,7 @@ public class EntityHelper : IDisposable
 
     public EntityHelperTransAction Transaction()
     {
-        transaction = connection.BeginTransaction();
+        transaction = connection.BeginTransaction(deferred: true);
         return new EntityHelperTransAction();
     }
 

@@ -48,7 +48,7 @@ namespace QuaraNo.Cms.Portal
             Directory.CreateDirectory(Path.GetDirectoryName(database));
             EntityHelper.ConnectionString = $"Data Source={database}";
 
-            services.AddControllersWithViews()
+            services.AddControllersWithViews(o => o.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true)
                 .AddApplicationPart(typeof(PortalStartupBase).Assembly)
                 .AddNewtonsoftJson(o =>
                 {

@@ -772,13 +772,9 @@ namespace QuaraNo.Cms.FileStorage
       }
 
 
-      // Without a directory the PkId condition is not added, so the name lookup is not limited to
-      // the root.
+      // The name is looked up in the target directory only; without a directory that is the root.
       Query query = new Query().SetTable(FileStorageFields.Table).AddCondition(FileStorageFields.PkHistory == null & FileStorageFields.Name == filename & FileStorageFields.NodeType == eFileStorageNodeType.File & (FileStorageFields.Deleted == null | FileStorageFields.Deleted == 0));
-      if (directory != null)
-      {
-        query.AddCondition(FileStorageFields.PkId == directory.Id);
-      }
+      query.AddCondition(FileStorageFields.PkId == directory?.Id);
       var fileEntity = entityHelper.FetchEntity<FileStorageEntity>(query);
 
       FileStorageEntity? resultEntity = null;
@@ -824,7 +820,6 @@ namespace QuaraNo.Cms.FileStorage
     /// If allowed to wrte in the destination directory it will be written
     /// 
     /// If AddFile is in a transaction, the file will first be moved to disk by the commit handler
-    /// so the Folder is not created by reading the structure
     /// </summary>
     /// <param name="entityHelper"></param>
     /// <param name="requestContext"></param>
@@ -865,10 +860,10 @@ namespace QuaraNo.Cms.FileStorage
       newFileNode.Save(entityHelper);
 
       FileInfo? newFsFile = newFileNode.GetProposedFileInfo(this);
-      // Only the storage directory is checked; it is not created here.
+      // The storage directory of the new file's id is created when it is missing.
       if (!IOHelper.DirectoryExists(newFsFile.DirectoryName))
       {
-        throw new Exception("Storage path not available");
+        Directory.CreateDirectory(newFsFile.DirectoryName);
       }
 
       if (newFsFile.Exists)
@@ -1033,9 +1028,9 @@ namespace QuaraNo.Cms.FileStorage
       {
         throw new Exception("Invalid name");
       }
-      // The name must be unique among all rows under the same parent, and that includes deleted
-      // rows and history rows.
-      if (entityHelper.Count<FileStorageEntity>(FileStorageFields.Id != fileEntity.Id & FileStorageFields.Name == name & FileStorageFields.PkId == fileEntity.PkId) > 0)
+      // The name must be unique among the live files under the same parent, as AddFile looks them
+      // up; deleted rows and history rows don't count.
+      if (entityHelper.Count<FileStorageEntity>(FileStorageFields.Id != fileEntity.Id & FileStorageFields.Name == name & FileStorageFields.PkId == fileEntity.PkId & FileStorageFields.PkHistory == null & FileStorageFields.NodeType == eFileStorageNodeType.File & (FileStorageFields.Deleted == null | FileStorageFields.Deleted == 0)) > 0)
       {
         throw new Exception("Filename exists");
       }
