@@ -160,12 +160,12 @@ namespace AspNetCoreGeneratedDocument
 #line hidden
 #nullable disable
                     // The select is emptied and rebuilt on each load, starting with a blank option
-                    // so that no group is picked by default. A missing Authorizations list leaves
+                    // so that no group is picked by default. A missing authorizations list leaves
                     // only that blank option.
-                    WriteLiteral("\")\n                .empty()\n                .append($(\"<option/>\"))\n                .append((formData.Authorizations || []).asOptions({text: \"Label\", value: \"Id\"}))\n                .val(data[\"");
+                    WriteLiteral("\")\n                .empty()\n                .append($(\"<option/>\"))\n                .append((formData.authorizations || []).asOptions({text: \"Label\", value: \"Id\"}))\n                .val(data[\"");
 #nullable restore
 #line 53 "H:\SourcePortable\Projects\_cms\QuaraNo.Cms\FileStorage\Views\FileStorage\Forms\PermissionsDetails.cshtml"
-                     Write(Model.FkAuthentication);
+                     Write(nameof(Model.FkAuthentication));
 
 #line default
 #line hidden

@@ -647,9 +647,9 @@ namespace QuaraNo.Cms.FileStorage
       {
         throw new Exception("Missing filestorage entity");
       }
-      // Ownership rules apply to directories only. Files rely on the write access of their parent
-      // directory through ValidateWriteAccess.
-      if (entity.NodeType == eFileStorageNodeType.Dir)
+      // Ownership rules apply to directories and files, and so does the write access, which
+      // ValidateWriteAccess checks on a file's parent directory.
+      if (entity.NodeType == eFileStorageNodeType.Dir || entity.NodeType == eFileStorageNodeType.File)
       {
         if (AllowedByOwnershipRole(requestContext, entity) == false)
         {
