@@ -70,6 +70,10 @@ public class FileTests : IClassFixture<PortalFactory>
         Assert.Equal(new[] { 2, 1 }, admin.Call("FileRevisions", new { FkNode = id })["Data"].Select(r => (int)r["Revision"]));
         Assert.Equal("second", Encoding.UTF8.GetString(Download(id)));
         Assert.Equal("first", File.ReadAllText(Path.Combine(factory.StorageFolder, id.ToString(), "1")));
+        using (var helper = EntityHelper.Create())
+        {
+            Assert.True(helper.Count<QuaraNo.Cms.Entities.ActivityEntity>(QuaraNo.Cms.Entities.ActivityFields.Label == "FileStorageDownload" & QuaraNo.Cms.Entities.ActivityFields.FkRefProp == id) > 0);
+        }
 
         Assert.True((bool)admin.Call("DeleteFile", new { FkNode = id })["Succes"]);
         Assert.Null(Listed(folder, "b.txt"));
