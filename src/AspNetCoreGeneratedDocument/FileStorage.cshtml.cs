@@ -128,7 +128,7 @@ namespace AspNetCoreGeneratedDocument
                         },
                         updateElement: function ($li, data, formData) {
                             let $update = navigation.autoload.renderListItem(data, navigation.autoload, formData);
-                            $update.addClass(""hide"");
+                            $update.addClass(""hide"").addClass(""viewhide"");
                             $li.replaceWith($update);
                         },
                         showDetails: function ($li) {
@@ -273,7 +273,7 @@ namespace AspNetCoreGeneratedDocument
                     Write(global::QuaraNo.Cms.Html.ClientScriptsExtensions.ScriptUnknownError(Html));
                     // Progress is clamped to 0..100 percent, so update(130) draws 100% and
                     // update(-5) draws 0%. show resets the bar to 0% for each new upload.
-                    WriteLiteral(");\n                                    return false;\n                                }\n\n                                swal.close();\n                                navigation.reload(request.response.Data);\n                            });\n                        });\n                    });\n\n                    const progressBar = {\n                        $element: $formFilter.find(\".progressbar\"),\n                        $elementBar: $formFilter.find(\".progressbar > div\"),\n                        update: function (progress) {\n                            this.$element.removeClass(\"hide\")\n                            this.$elementBar.css({width: Math.min(100, Math.max(0, progress)) + \"%\"});\n                        },\n                        hide: function () {\n                            this.$element.addClass(\"hide\");\n                        },\n                        show: function () {\n                            this.$element.removeClass(\"hide\");\n                            this.$elementBar.css({width: \"0");
+                    WriteLiteral("));\n                                    return false;\n                                }\n\n                                swal.close();\n                                navigation.reload(request.response.Data);\n                            });\n                        });\n                    });\n\n                    const progressBar = {\n                        $element: $formFilter.find(\".progressbar\"),\n                        $elementBar: $formFilter.find(\".progressbar > div\"),\n                        update: function (progress) {\n                            this.$element.removeClass(\"hide\")\n                            this.$elementBar.css({width: Math.min(100, Math.max(0, progress)) + \"%\"});\n                        },\n                        hide: function () {\n                            this.$element.addClass(\"hide\");\n                        },\n                        show: function () {\n                            this.$element.removeClass(\"hide\");\n                            this.$elementBar.css({width: \"0");
                     WriteLiteral("%\"});\n                        }\n                    }\n\n                    $formFilter.find(\"#bttnPlus\").uploadElement({\n                        url: \"");
                     Write(Url.Action<global::QuaraNo.Cms.FileStorage.Controllers.FileStorageController>(c => c.UploadTempFile(null)));
                     // Upload takes two requests: the files first go to a temporary upload, then

@@ -18,7 +18,7 @@
 
     const ownFields = function ($form) {
         return $form.find("[name]").filter(function () {
-            return $(this).closest("form")[0] === $form[0] && this.name.indexOf("__") !== 0;
+            return $(this).closest("form")[0] === $form[0] && $(this).attr("name").indexOf("__") !== 0;
         });
     };
 
@@ -50,7 +50,7 @@
                     data: JSON.stringify(options.data || {}),
                     dataType: "json",
                     headers: {"X-Requested-With": "XMLHttpRequest"}
-                }).then(response => resolve(response), xhr => resolve(xhr.responseJSON || {
+                }).then(response => resolve(response), xhr => resolve(xhr.responseJSON && xhr.responseJSON.Error ? xhr.responseJSON : {
                     Succes: false,
                     Error: "Request failed: " + xhr.status + " " + xhr.statusText
                 }));
@@ -115,10 +115,11 @@
             fill: function (data) {
                 $form.data("cmsDataSource", $.extend({}, $form.data("cmsDataSource"), data));
                 ownFields($form).each(function () {
-                    if (!(this.name in data)) {
+                    const name = $(this).attr("name");
+                    if (!(name in data)) {
                         return;
                     }
-                    const value = data[this.name];
+                    const value = data[name];
                     if (this.type === "checkbox") {
                         this.checked = value === true;
                     } else if (/^(INPUT|SELECT|TEXTAREA)$/.test(this.tagName)) {
@@ -211,7 +212,7 @@
     $.fn.uploadElement = function (options) {
         const $element = this;
         const $input = $("<input type='file' class='hide'/>").attr("accept", options.accept || null)
-            .prop("multiple", !options.singleFileUploads || false);
+            .prop("multiple", !options.singleFileUploads);
 
         const send = function (files) {
             if (options.maxFileSize && files.some(file => file.size > options.maxFileSize)) {

@@ -157,8 +157,9 @@ namespace QuaraNo.Cms.Html
 
     public static class ScriptUIDExtensions
     {
-        /// <summary>A selector for the element of this form's copy; the client puts the copy's uid in place of {{uid}}.</summary>
-        public static string ScriptUID(this IHtmlHelper html, string element) => $"{element}[data-uid='{{{{uid}}}}']";
+        /// <summary>A selector for the element of this form's copy; the client puts the copy's uid in place of {{uid}}.
+        /// Unquoted, because the views write it as an encoded string, which would turn quotes into entities inside their scripts.</summary>
+        public static string ScriptUID(this IHtmlHelper html, string element) => $"{element}[data-uid={{{{uid}}}}]";
     }
 
     public static class ClientScriptsExtensions

@@ -1,0 +1,25 @@
+namespace QuaraNo.Cms.FileStorage.Tests;
+
+public class PageTests : IClassFixture<PortalFactory>
+{
+    private readonly PortalFactory factory;
+    public PageTests(PortalFactory factory) { this.factory = factory; }
+
+    [Fact]
+    public void TheManagerPageRegistersEveryFormAndOpensAtThePathsFolder()
+    {
+        var admin = factory.SignedIn("admin");
+        admin.Call("DirectoryAdd", new { Name = "docs" });
+        var docs = (uint)admin.Call("GetDirectory", new { })["Data"]["Content"].Single(n => (string)n["Name"] == "docs")["FkNode"];
+
+        var root = admin.GetStringAsync("/FileStorage/FileStorage").Result;
+        Assert.Contains("/lib/cms.js", root);
+        foreach (var form in new[] { "fileStorage", "fileStorageFilter", "fileStorageDetailsTabs", "fileStorageDetails", "fileStoragePermissions", "fileStoragePermissionsDetails", "fileStorageOwnershipRole", "fileStorageRename", "fileStorageRevisions" })
+        {
+            Assert.Contains($"registerForm(\"{form}\", {{\"html\":", root);
+        }
+        Assert.Contains("{\"fkNode\":null,", root);
+        Assert.Contains($"{{\"fkNode\":{docs},", admin.GetStringAsync("/FileStorage/FileStorage/docs").Result);
+        Assert.Contains("SettingsSave", admin.GetStringAsync("/FileStorage/Settings").Result);
+    }
+}
