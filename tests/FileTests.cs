@@ -1,6 +1,5 @@
 using System.Net;
 using System.Text;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
@@ -129,10 +128,7 @@ public class FileTests : IClassFixture<PortalFactory>
     {
         var folder = Folder("calls");
         Add(folder, "c.png", "png bytes");
-        using var scope = factory.Services.CreateScope();
-        var http = new DefaultHttpContext { RequestServices = scope.ServiceProvider };
-        http.User = new System.Security.Claims.ClaimsPrincipal(new System.Security.Claims.ClaimsIdentity(new[] { new System.Security.Claims.Claim(System.Security.Claims.ClaimTypes.Name, "admin"), new System.Security.Claims.Claim(System.Security.Claims.ClaimTypes.Sid, "calls") }, "test"));
-        scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = http;
+        using var scope = factory.SignedInScope("admin");
         var controller = ActivatorUtilities.CreateInstance<FileStorageController>(scope.ServiceProvider);
         using var helper = EntityHelper.Create();
 

@@ -1,9 +1,6 @@
-using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using QuaraNo.Cms.FileStorage.Entities;
-using QuaraNo.Cms.Session;
 using QuaraNo.Orm.Entities;
-using System.Security.Claims;
 
 namespace QuaraNo.Cms.FileStorage.Tests;
 
@@ -62,10 +59,9 @@ public class FolderTests : IClassFixture<PortalFactory>
     [Fact]
     public void ThePathCallsCreateFindListAndPurgeFolders()
     {
-        var service = factory.Services.GetRequiredService<FileStorageService>();
-        var http = new DefaultHttpContext { RequestServices = factory.Services.CreateScope().ServiceProvider };
-        http.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, "admin"), new Claim(ClaimTypes.Sid, "paths") }, "test"));
-        var context = new CmsRequestContext(new HttpContextAccessor { HttpContext = http }, factory.Services.GetRequiredService<ISessionHelper>());
+        using var scope = factory.SignedInScope("admin");
+        var service = scope.ServiceProvider.GetRequiredService<FileStorageService>();
+        var context = scope.ServiceProvider.GetRequiredService<CmsRequestContext>();
         using var helper = EntityHelper.Create();
 
         var created = service.CreateDirectory(helper, context, new List<string> { "paths", "a", "b" });

@@ -1,8 +1,11 @@
 using System.Net.Http.Headers;
 using System.Text;
+using System.Security.Claims;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using QuaraNo.Cms.FileStorage;
@@ -38,6 +41,15 @@ public class PortalFactory : WebApplicationFactory<Program>
             Assert.Equal(System.Net.HttpStatusCode.Redirect, response.StatusCode);
         }
         return client;
+    }
+
+    /// <summary>A scope whose request is signed in as the account, as other portal code would have it.</summary>
+    public IServiceScope SignedInScope(string account)
+    {
+        var scope = Services.CreateScope();
+        var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, account), new Claim(ClaimTypes.Sid, Guid.NewGuid().ToString()) }, "test");
+        scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext { RequestServices = scope.ServiceProvider, User = new ClaimsPrincipal(identity) };
+        return scope;
     }
 
     protected override void Dispose(bool disposing)
