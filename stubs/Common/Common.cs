@@ -130,7 +130,7 @@ namespace QuaraNo.Common.Threading
     public class Lock<TEntity, TKey> : ILock<TEntity, TKey>
     {
         private readonly ConcurrentDictionary<TKey, SemaphoreSlim> locks = new();
-        public static TimeSpan DefaultWait = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan DefaultWait = TimeSpan.FromSeconds(30);
 
         public void DefaultWaitForLock(TKey key, Action<CancellationToken> action)
         {
