@@ -49,6 +49,12 @@ public class AccessTests : IClassFixture<PortalFactory>
         admin.Call("PermissionsSave", new { Id = (uint)saved["Id"], FkNode = shared, FkAuthentication = CmsAuthorizationRoles.PortalAccess, Access = "Write", Inherit = true });
         Assert.True(EditorAdds(shared, "allowed"));
 
+        // An administrator opens a rule for an authorization it doesn't hold; the editor, with Write, does not.
+        var forOthers = admin.Call("PermissionsSave", new { FkNode = shared, FkAuthentication = CmsAuthorizationRoles.FileStorageAdmin, Access = "Read", Inherit = true })["Data"];
+        Assert.Equal("Read", (string)admin.Call("PermissionsDetails", new { Id = (uint)forOthers["Id"] })["Data"]["Access"]);
+        var forAdmins = admin.Call("PermissionsSave", new { FkNode = shared, FkAuthentication = CmsAuthorizationRoles.Administrator, Access = "Write", Inherit = true })["Data"];
+        Assert.Equal("Not authorized", (string)editor.Call("PermissionsDetails", new { Id = (uint)forAdmins["Id"] })["Error"]);
+
         Assert.True((bool)admin.Call("PermissionsDelete", new { Id = (uint)saved["Id"] })["Succes"]);
         Assert.False(EditorLists(shared));
     }

@@ -17,8 +17,8 @@ public static class SimpleFileStoragePermissionViewModelExtensions
     /// <exception cref="NotAuthorizedException"></exception>
     public static void ValidateAuthorized(this SimpleFileStoragePermissionsViewModel model, CmsRequestContext request)
     {
-        // Are we ?
-        if (model.FkAuthentication != null && !request.IsAuthorized(model.FkAuthentication.Value))
+        // Are we ? Administrators may see a rule for any authorization, as they may save one.
+        if (model.FkAuthentication != null && !request.IsAuthorized(CmsAuthorizationRoles.Administrator, CmsAuthorizationRoles.FileStorageAdmin) && !request.IsAuthorized(model.FkAuthentication.Value))
             throw new NotAuthorizedException();
     }
 
