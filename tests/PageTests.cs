@@ -19,7 +19,9 @@ public class PageTests : IClassFixture<PortalFactory>
             Assert.Contains($"registerForm(\"{form}\", {{\"html\":", root);
         }
         Assert.Contains("{\"fkNode\":null,", root);
-        Assert.Contains($"{{\"fkNode\":{docs},", admin.GetStringAsync("/FileStorage/FileStorage/docs").Result);
+        var docsPage = admin.GetStringAsync("/FileStorage/FileStorage/docs").Result;
+        Assert.Contains($"{{\"fkNode\":{docs},", docsPage);
+        Assert.Contains("const baseUrl = \\u0022/FileStorage/FileStorage\\u0022;", docsPage);
         Assert.Contains("SettingsSave", admin.GetStringAsync("/FileStorage/Settings").Result);
     }
 }

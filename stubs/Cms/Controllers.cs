@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Routing;
 using QuaraNo.Cms.Activities;
 using QuaraNo.Cms.Download;
 using QuaraNo.Common.Imaging;
@@ -14,11 +15,21 @@ namespace QuaraNo.Cms
 {
     public static class UrlHelperExtensions
     {
-        /// <summary>The url of the action that the expression calls.</summary>
+        /// <summary>The url of the action that the expression calls: its arguments are the route values (null clears the current one), values laid over them.</summary>
         public static string Action<TController>(this IUrlHelper url, Expression<Action<TController>> action, object values = null) where TController : Controller
         {
+            var call = (MethodCallExpression)action.Body;
+            var routeValues = new RouteValueDictionary();
+            foreach (var (parameter, argument) in call.Method.GetParameters().Zip(call.Arguments))
+            {
+                routeValues[parameter.Name] = Expression.Lambda(argument).Compile().DynamicInvoke();
+            }
+            foreach (var value in new RouteValueDictionary(values))
+            {
+                routeValues[value.Key] = value.Value;
+            }
             var name = typeof(TController).Name;
-            return url.Action(((MethodCallExpression)action.Body).Method.Name, name.Substring(0, name.Length - "Controller".Length), values);
+            return url.Action(call.Method.Name, name.Substring(0, name.Length - "Controller".Length), routeValues);
         }
     }
 
