@@ -212,7 +212,7 @@
     $.fn.uploadElement = function (options) {
         const $element = this;
         const $input = $("<input type='file' class='hide'/>").attr("accept", options.accept || null)
-            .prop("multiple", !options.singleFileUploads);
+            .prop("multiple", true);
 
         const send = function (files) {
             if (options.maxFileSize && files.some(file => file.size > options.maxFileSize)) {

@@ -13,6 +13,7 @@ public class EntityHelper : IDisposable
 
     private readonly SqliteConnection connection;
     private SqliteTransaction transaction;
+    private bool inTransaction;
 
     public event Action OnBeforeCommit;
     public event Action OnCommitSuccesfull;
@@ -26,7 +27,7 @@ public class EntityHelper : IDisposable
 
     public static EntityHelper Create() => new EntityHelper(ConnectionString);
 
-    public bool InTransaction => transaction != null;
+    public bool InTransaction => inTransaction;
 
     public class EntityHelperTransAction
     {
@@ -34,15 +35,18 @@ public class EntityHelper : IDisposable
 
     public EntityHelperTransAction Transaction()
     {
-        transaction = connection.BeginTransaction(deferred: true);
+        // The transaction begins with its first command, immediate: it holds the write lock from then on,
+        // so concurrent writers wait for each other instead of failing on a snapshot that a commit made stale.
+        inTransaction = true;
         return new EntityHelperTransAction();
     }
 
     public void Commit()
     {
         OnBeforeCommit?.Invoke();
-        transaction.Commit();
+        transaction?.Commit();
         transaction = null;
+        inTransaction = false;
         var handlers = OnCommitSuccesfull;
         OnBeforeCommit = null;
         OnCommitSuccesfull = null;
@@ -55,11 +59,6 @@ public class EntityHelper : IDisposable
         {
             transaction.Rollback();
             transaction = null;
-            // Tables created inside the rolled back transaction are gone again.
-            lock (createdTables)
-            {
-                createdTables.Clear();
-            }
         }
         connection.Dispose();
     }
@@ -182,9 +181,10 @@ public class EntityHelper : IDisposable
     /// <summary>Creates a missing table and its indexes from the fields' attributes.</summary>
     private void EnsureTable(EntityTableInfo table)
     {
+        var key = ConnectionString + "|" + table.Name;
         lock (createdTables)
         {
-            if (!createdTables.Add(ConnectionString + "|" + table.Name))
+            if (createdTables.Contains(key))
             {
                 return;
             }
@@ -196,6 +196,16 @@ public class EntityHelper : IDisposable
             sql += $"CREATE INDEX IF NOT EXISTS \"{table.Name}_{name}\" ON \"{table.Name}\" (\"{field.Name}\");";
         }
         Execute(sql, new SqlBuilder());
+        // Other connections may count on the table only once the transaction that created it commits.
+        Action created = () => { lock (createdTables) { createdTables.Add(key); } };
+        if (InTransaction)
+        {
+            OnCommitSuccesfull += created;
+        }
+        else
+        {
+            created();
+        }
     }
 
     private static string ColumnType(Type type)
@@ -206,6 +216,10 @@ public class EntityHelper : IDisposable
 
     private SqliteCommand Command(string sql, SqlBuilder builder)
     {
+        if (inTransaction && transaction == null)
+        {
+            transaction = connection.BeginTransaction(deferred: false);
+        }
         var command = connection.CreateCommand();
         command.CommandText = sql;
         command.Transaction = transaction;
