@@ -16,12 +16,6 @@ public class AccessTests : IClassFixture<PortalFactory>
         editor = factory.SignedIn("editor");
     }
 
-    private uint AddFolder(uint? parent, string name)
-    {
-        admin.Call("DirectoryAdd", new { FkNode = parent, Name = name });
-        return (uint)admin.Call("GetDirectory", new { FkNode = parent })["Data"]["Content"].Single(n => (string)n["Name"] == name)["FkNode"];
-    }
-
     private bool EditorLists(uint folder) => (bool)editor.Call("GetDirectory", new { FkNode = folder })["Succes"];
 
     private bool EditorAdds(uint folder, string name) => (bool)editor.Call("DirectoryAdd", new { FkNode = folder, Name = name })["Succes"];
@@ -29,7 +23,7 @@ public class AccessTests : IClassFixture<PortalFactory>
     [Fact]
     public void ARuleIsCreatedReadChangedAndDeletedAndTakesEffectAtOnce()
     {
-        var shared = AddFolder(null, "shared");
+        var shared = admin.AddFolder(null, "shared");
         Assert.False(EditorLists(shared));
 
         var blank = admin.Call("PermissionsNew", new { FkNode = shared });
@@ -62,8 +56,8 @@ public class AccessTests : IClassFixture<PortalFactory>
     [Fact]
     public void OnlyAnInheritedRuleReachesSubfolders()
     {
-        var parent = AddFolder(null, "parent");
-        var child = AddFolder(parent, "child");
+        var parent = admin.AddFolder(null, "parent");
+        var child = admin.AddFolder(parent, "child");
 
         admin.Call("PermissionsSave", new { FkNode = parent, FkAuthentication = CmsAuthorizationRoles.Edit, Access = "Read", Inherit = false });
         Assert.True(EditorLists(parent));
@@ -76,7 +70,7 @@ public class AccessTests : IClassFixture<PortalFactory>
     [Fact]
     public void ARestrictedFileIsDeletedOnlyByItsOwnerGroup()
     {
-        var folder = AddFolder(null, "owned");
+        var folder = admin.AddFolder(null, "owned");
         admin.Call("PermissionsSave", new { FkNode = folder, FkAuthentication = CmsAuthorizationRoles.PortalAccess, Access = "Write", Inherit = true });
         admin.Call("AddFile", new { FkNode = folder, File = admin.Upload("o.txt", Encoding.UTF8.GetBytes("o")) });
         var file = (uint)admin.Call("GetDirectory", new { FkNode = folder })["Data"]["Content"].Single()["FkNode"];

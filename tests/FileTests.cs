@@ -22,12 +22,6 @@ public class FileTests : IClassFixture<PortalFactory>
         admin = factory.SignedIn("admin");
     }
 
-    private uint Folder(string name)
-    {
-        admin.Call("DirectoryAdd", new { Name = name });
-        return (uint)admin.Call("GetDirectory", new { })["Data"]["Content"].Single(n => (string)n["Name"] == name)["FkNode"];
-    }
-
     private JObject Add(uint? folder, string name, string text)
     {
         return admin.Call("AddFile", new { FkNode = folder, File = admin.Upload(name, Encoding.UTF8.GetBytes(text)) });
@@ -47,7 +41,7 @@ public class FileTests : IClassFixture<PortalFactory>
     [Fact]
     public void AFileIsUploadedReadRenamedRevisedDownloadedDeletedAndPurged()
     {
-        var folder = Folder("files");
+        var folder = admin.AddFolder(null, "files");
         var published = new List<NodeUpdateMessage>();
         factory.Services.GetRequiredService<IMessageBroker>().Subscribe<NodeUpdateMessage>(published.Add);
 
@@ -83,7 +77,7 @@ public class FileTests : IClassFixture<PortalFactory>
     [Fact]
     public void TheSameNameMakesARevisionOnlyInItsOwnFolder()
     {
-        var folder = Folder("same");
+        var folder = admin.AddFolder(null, "same");
         Add(folder, "same.txt", "in folder");
         Add(null, "same.txt", "at root");
         Add(folder, "same.txt", "again");
@@ -97,7 +91,7 @@ public class FileTests : IClassFixture<PortalFactory>
     [Fact]
     public void RenameRefusesIllegalAndTakenNamesOnly()
     {
-        var folder = Folder("rename");
+        var folder = admin.AddFolder(null, "rename");
         Add(folder, "one.txt", "1");
         Add(folder, "two.txt", "2");
         Add(folder, "gone.txt", "3");
@@ -126,7 +120,7 @@ public class FileTests : IClassFixture<PortalFactory>
     [Fact]
     public void OtherCodeFindsAFileByPathAndServesIt()
     {
-        var folder = Folder("calls");
+        var folder = admin.AddFolder(null, "calls");
         Add(folder, "c.png", "png bytes");
         using var scope = factory.SignedInScope("admin");
         var controller = ActivatorUtilities.CreateInstance<FileStorageController>(scope.ServiceProvider);

@@ -15,17 +15,11 @@ public class FolderTests : IClassFixture<PortalFactory>
         admin = factory.SignedIn("admin");
     }
 
-    private uint AddFolder(uint? parent, string name)
-    {
-        Assert.True((bool)admin.Call("DirectoryAdd", new { FkNode = parent, Name = name })["Succes"]);
-        return (uint)admin.Call("GetDirectory", new { FkNode = parent })["Data"]["Content"].Single(n => (string)n["Name"] == name)["FkNode"];
-    }
-
     [Fact]
     public void FoldersAreAddedListedWithTheirPathDeletedAndPurged()
     {
-        var docs = AddFolder(null, "docs");
-        var year = AddFolder(docs, "2026");
+        var docs = admin.AddFolder(null, "docs");
+        var year = admin.AddFolder(docs, "2026");
 
         var listing = admin.Call("GetDirectory", new { FkNode = year });
         Assert.True((bool)listing["Succes"]);

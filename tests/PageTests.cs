@@ -9,8 +9,7 @@ public class PageTests : IClassFixture<PortalFactory>
     public void TheManagerPageRegistersEveryFormAndOpensAtThePathsFolder()
     {
         var admin = factory.SignedIn("admin");
-        admin.Call("DirectoryAdd", new { Name = "docs" });
-        var docs = (uint)admin.Call("GetDirectory", new { })["Data"]["Content"].Single(n => (string)n["Name"] == "docs")["FkNode"];
+        var docs = admin.AddFolder(null, "docs");
 
         var root = admin.GetStringAsync("/FileStorage/FileStorage").Result;
         Assert.Contains("/lib/cms.js", root);

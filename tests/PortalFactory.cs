@@ -68,6 +68,13 @@ public static class ClientExtensions
         return JObject.Parse(response.Content.ReadAsStringAsync().Result);
     }
 
+    /// <summary>Adds a folder through DirectoryAdd and gives its id.</summary>
+    public static uint AddFolder(this HttpClient client, uint? parent, string name)
+    {
+        Assert.True((bool)client.Call("DirectoryAdd", new { FkNode = parent, Name = name })["Succes"]);
+        return (uint)client.Call("GetDirectory", new { FkNode = parent })["Data"]["Content"].Single(n => (string)n["Name"] == name)["FkNode"];
+    }
+
     /// <summary>Uploads a file through UploadTempFile and gives the upload to hand on.</summary>
     public static JToken Upload(this HttpClient client, string filename, byte[] bytes)
     {

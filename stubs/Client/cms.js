@@ -208,19 +208,20 @@
         return overlay;
     };
 
-    // A file picker (and drop zone) that posts the files as FileUpload and hands the JSON response to onDone.
+    // A file picker (and drop zone) that posts each file as FileUpload in its own request, as the views ask
+    // (singleFileUploads), and hands each JSON response to onDone.
     $.fn.uploadElement = function (options) {
         const $element = this;
         const $input = $("<input type='file' class='hide'/>").attr("accept", options.accept || null)
             .prop("multiple", true);
 
-        const send = function (files) {
-            if (options.maxFileSize && files.some(file => file.size > options.maxFileSize)) {
+        const send = function (file) {
+            if (options.maxFileSize && file.size > options.maxFileSize) {
                 app.alertBox("Oops", "The file is too large", "error");
                 return;
             }
             const data = new FormData();
-            files.forEach(file => data.append("FileUpload", file));
+            data.append("FileUpload", file);
             options.onStart && options.onStart();
             $.ajax({
                 url: options.url,
@@ -251,11 +252,7 @@
             if (files.length === 0 || $element.isDisabled()) {
                 return;
             }
-            if (options.singleFileUploads) {
-                files.forEach(file => send([file]));
-            } else {
-                send(files);
-            }
+            files.forEach(send);
         };
 
         $element.after($input).setClick(() => $input.val("").trigger("click"));

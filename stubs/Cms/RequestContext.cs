@@ -130,7 +130,6 @@ namespace QuaraNo.Cms
 
     public class AutoloadModel<TFilter> : AutoloadModel
     {
-        public TFilter Filter { get; set; }
     }
 
     /// <summary>An upload kept under a key until a form hands it on.</summary>
@@ -158,8 +157,6 @@ namespace QuaraNo.Cms
 
     public enum CssAlign
     {
-        left,
-        center,
         right,
     }
 

@@ -29,13 +29,11 @@ namespace QuaraNo.Cms.Html
 
     public enum AutoloadMoreLayout
     {
-        List,
         Flexrow,
     }
 
     public enum AutoLoadMoreTemplateValueType
     {
-        Text,
         DateModified,
     }
 
@@ -81,7 +79,7 @@ namespace QuaraNo.Cms.Html
 
         public static AutoLoadMoreFormBuilder<T> AutoLoadMoreForm<T>(this IHtmlHelper html, Func<object, HelperResult> element) => new(element);
 
-        private static string Name<TModel, TValue>(Expression<Func<TModel, TValue>> expression)
+        internal static string Name<TModel, TValue>(Expression<Func<TModel, TValue>> expression)
         {
             var body = expression.Body is UnaryExpression unary ? unary.Operand : expression.Body;
             return ((MemberExpression)body).Member.Name;
@@ -190,8 +188,7 @@ namespace QuaraNo.Cms.Html
 
         public AutoLoadMoreFormBuilder<T> AddTemplate(Expression<Func<T, object>> field, string title, int? width = null, CssAlign? displayTextAlign = null, CssAlign? headerTextAlign = null, AutoLoadMoreTemplateValueType? valueType = null, string format = null, string cssClass = null, string headerCssClass = null, bool sortable = false, string minWidth = null)
         {
-            var body = field.Body is UnaryExpression unary ? unary.Operand : field.Body;
-            template.Add(new AutoLoadMoreTemplateItemModel { Field = ((MemberExpression)body).Member.Name, Title = title, Width = width, DisplayTextAlign = displayTextAlign, ValueType = valueType, MinWidth = minWidth });
+            template.Add(new AutoLoadMoreTemplateItemModel { Field = HtmlHelperExtensions.Name(field), Title = title, Width = width, DisplayTextAlign = displayTextAlign, ValueType = valueType, MinWidth = minWidth });
             return this;
         }
 
