@@ -48,6 +48,10 @@ public class AccessTests : IClassFixture<PortalFactory>
         Assert.Equal("Read", (string)admin.Call("PermissionsDetails", new { Id = (uint)forOthers["Id"] })["Data"]["Access"]);
         var forAdmins = admin.Call("PermissionsSave", new { FkNode = shared, FkAuthentication = CmsAuthorizationRoles.Administrator, Access = "Write", Inherit = true })["Data"];
         Assert.Equal("Not authorized", (string)editor.Call("PermissionsDetails", new { Id = (uint)forAdmins["Id"] })["Error"]);
+        var closed = admin.AddFolder(null, "closed");
+        var closedRule = admin.Call("PermissionsSave", new { FkNode = closed, FkAuthentication = CmsAuthorizationRoles.Edit, Access = "Read", Inherit = true })["Data"];
+        Assert.False((bool)editor.Call("PermissionsSave", new { Id = (uint)closedRule["Id"], FkNode = shared, FkAuthentication = CmsAuthorizationRoles.Edit, Access = "Write", Inherit = true })["Succes"]);
+        Assert.Equal(closed, (uint)admin.Call("PermissionsDetails", new { Id = (uint)closedRule["Id"] })["Data"]["FkNode"]);
 
         Assert.True((bool)admin.Call("PermissionsDelete", new { Id = (uint)saved["Id"] })["Succes"]);
         Assert.False(EditorLists(shared));
@@ -65,15 +69,22 @@ public class AccessTests : IClassFixture<PortalFactory>
 
         admin.Call("PermissionsSave", new { FkNode = parent, FkAuthentication = CmsAuthorizationRoles.Edit, Access = "Read", Inherit = true });
         Assert.True(EditorLists(child));
+
+        // A folder under a deleted one is gone too, even with a rule of its own.
+        var grandchild = admin.AddFolder(child, "grandchild");
+        admin.Call("PermissionsSave", new { FkNode = grandchild, FkAuthentication = CmsAuthorizationRoles.Edit, Access = "Read", Inherit = true });
+        Assert.True((bool)admin.Call("DeleteDirectory", new { FkNode = parent })["Succes"]);
+        Assert.False(EditorLists(grandchild));
     }
 
     [Fact]
     public void ARestrictedFileIsDeletedOnlyByItsOwnerGroup()
     {
         var folder = admin.AddFolder(null, "owned");
-        admin.Call("PermissionsSave", new { FkNode = folder, FkAuthentication = CmsAuthorizationRoles.PortalAccess, Access = "Write", Inherit = true });
         admin.Call("AddFile", new { FkNode = folder, File = admin.Upload("o.txt", Encoding.UTF8.GetBytes("o")) });
         var file = (uint)admin.Call("GetDirectory", new { FkNode = folder })["Data"]["Content"].Single()["FkNode"];
+        Assert.False((bool)editor.Call("OwnershipSave", new { Id = file, OwnershipRole = "Restricted", FkOwnerGroup = CmsAuthorizationRoles.Edit })["Succes"]);
+        admin.Call("PermissionsSave", new { FkNode = folder, FkAuthentication = CmsAuthorizationRoles.PortalAccess, Access = "Write", Inherit = true });
 
         var ownership = admin.Call("OwnershipDetails", new { Id = file });
         Assert.Contains(ownership["FormData"]["authorizations"], a => (uint)a["Id"] == CmsAuthorizationRoles.Administrator);

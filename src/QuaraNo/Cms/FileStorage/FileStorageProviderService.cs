@@ -516,7 +516,7 @@ namespace QuaraNo.Cms.FileStorage
           throw new ArgumentNullException();
         }
 
-        newNode = entityHelper.FetchEntity<FileStorageEntity>(FileStorageFields.Name == fld & FileStorageFields.PkId == parentNode?.Id & FileStorageFields.PkHistory == null & (FileStorageFields.Deleted == null | FileStorageFields.Deleted == 0));
+        newNode = entityHelper.FetchEntity<FileStorageEntity>(FileStorageFields.Name == fld & FileStorageFields.PkId == parentNode?.Id & FileStorageFields.NodeType == eFileStorageNodeType.Dir & FileStorageFields.PkHistory == null & (FileStorageFields.Deleted == null | FileStorageFields.Deleted == 0));
         // Missing levels are created, and the caller needs write access on the parent of each one.
         // Existing levels are passed through without any access check.
         if (!newNode.Exists())
@@ -779,11 +779,12 @@ namespace QuaraNo.Cms.FileStorage
 
       FileStorageEntity? resultEntity = null;
       // The lock key is the existing file's id, otherwise the target directory's id, and 0 for the
-      // root. Uploads to the same file or directory are therefore serialized, which keeps two new
-      // files with the same name from being created at once.
+      // root. Uploads to the same file or directory are therefore serialized, and the name is looked
+      // up again under the lock, which keeps two new files with the same name from being created.
       uint fkNode = fileEntity.Exists() ? fileEntity.Id : directory.Exists() ? directory.Id : (uint)0;
       FileStorageEntityLock.DefaultWaitForLock(fkNode,(cancellation)=>
       {
+        fileEntity = entityHelper.FetchEntity<FileStorageEntity>(query);
         if (fileEntity.Exists())
         {
           resultEntity = OverwriteFile(entityHelper, requestContext, fileEntity, file);
@@ -1081,6 +1082,10 @@ namespace QuaraNo.Cms.FileStorage
         .AddGroupingAndFields(fields);
 
       var permission = fields.Merge(entityHelper, query).FirstOrDefault();
+      if (permission == null)
+      {
+        throw new Exception("Permission doesn't exist");
+      }
       // Access is checked on the node that the fetched rule belongs to, not on a node supplied by
       // the caller.
       if (ValidateAccess(requestContext, permission.FkNode) != FileStorageAccess.Write)
@@ -1122,6 +1127,11 @@ namespace QuaraNo.Cms.FileStorage
         throw new Exception("Not authorized");
       }
       var original = entityHelper.FetchEntity<FileStorageAccessEntity>(FileStorageAccessFields.Id == model.Id) ?? new FileStorageAccessEntity() { DateCreated = DateTime.Now };
+      // An existing rule also needs write access on the node it belongs to now.
+      if (original.Exists() && ValidateAccess(requestContext, original.FkFileStorage) != FileStorageAccess.Write)
+      {
+        throw new Exception("Not authorized");
+      }
 
       original.FkFileStorage = model.FkNode;
       original.Access = model.Access;

@@ -240,8 +240,7 @@ namespace QuaraNo.Cms.FileStorage.Controllers
             {
                 var response = this.CreateResponse<FileStorageDirectoryInfoModel<SimpleFileStorageNodeModel>>();
                 
-                this.FileStorageService.DeleteEntity(helper, model.FkNode.Value, this.RequestContext);
-                response.Succes = true;
+                response.Succes = this.FileStorageService.DeleteEntity(helper, model.FkNode.Value, this.RequestContext);
 
                 return this.Json(response);
             }
@@ -750,6 +749,10 @@ namespace QuaraNo.Cms.FileStorage.Controllers
                     if (node.Deleted.GetValueOrDefault())
                     {
                         throw new System.Exception("Node is deleted");
+                    }
+                    if (this.FileStorageService.ValidateAccess(this.RequestContext, node.PkId) != FileStorageAccess.Write)
+                    {
+                        throw new QuaraNo.Cms.Common.NotAuthorizedException();
                     }
 
                     node.OwnershipRole = model.OwnershipRole;

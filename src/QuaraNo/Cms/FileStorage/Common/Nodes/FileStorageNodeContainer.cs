@@ -202,7 +202,7 @@ namespace QuaraNo.Cms.FileStorage.Common.Nodes
 				
 			}
 
-			MarkDeletedRecursively(roots, false);
+			MarkDeletedRecursively(nodesById.Values.ToList(), false);
 			
 			RootNodes = roots;
 			NodesById = nodesById;
@@ -214,8 +214,8 @@ namespace QuaraNo.Cms.FileStorage.Common.Nodes
 		}
 
 		/// <summary>
-		/// Walks down from every deleted node so its whole subtree is visited under a deleted
-		/// parent.
+		/// Walks down from every deleted node so its whole subtree is flagged deleted under a
+		/// deleted parent.
 		/// </summary>
 		protected virtual void MarkDeletedRecursively(List<FileStorageRelation> relations, bool parentDeleted)
 		{
@@ -228,6 +228,7 @@ namespace QuaraNo.Cms.FileStorage.Common.Nodes
 			{
 				if (parentDeleted || item.Node.Deleted)
 				{
+					item.Node.Deleted = true;
 					MarkDeletedRecursively(item.Children, true);
 				}
 			}
