@@ -781,7 +781,7 @@ namespace QuaraNo.Cms.FileStorage
       // The lock key is the existing file's id, otherwise the target directory's id, and 0 for the
       // root. Uploads to the same file or directory are therefore serialized, and the name is looked
       // up again under the lock, which keeps two new files with the same name from being created.
-      uint fkNode = fileEntity.Exists() ? fileEntity.Id : directory.Exists() ? directory.Id : (uint)0;
+      uint fkNode = fileEntity.Exists() ? fileEntity.Id : directory.Exists() ? directory.Id : 0;
       FileStorageEntityLock.DefaultWaitForLock(fkNode,(cancellation)=>
       {
         fileEntity = entityHelper.FetchEntity<FileStorageEntity>(query);
@@ -1369,13 +1369,12 @@ namespace QuaraNo.Cms.FileStorage
         throw new Exception("Node is not a file");
       }
 
-      var mimetype = MimetypeHelper;
       FileStorageFileModel? fsModel = new FileStorageFileModel()
       {
         Id = fileEntity.Id,
         Filename = fileEntity.Name,
         FkMimetype = fileEntity.FkMimetype,
-        Mimetype = mimetype.List.Where(m => m.Id == fileEntity.FkMimetype).Select(m => m.Mimetype).FirstOrDefault(),
+        Mimetype = MimetypeHelper.List.Where(m => m.Id == fileEntity.FkMimetype).Select(m => m.Mimetype).FirstOrDefault(),
         Revision = fileEntity.Revision,
         File = fileEntity.GetProposedFileInfo(this)
       };

@@ -105,7 +105,6 @@ namespace QuaraNo.Cms.FileStorage.Common
 		public virtual FileStorageNodeContainer GetDirectoryNodeContainer(EntityHelper entityHelper)
 		{
 			Logger?.LogDebug("Create new DirectoryNodeContainer");
-			var settings = Settings;
 			// Loads only live directories: current revisions (no history link) that are not
 			// deleted, with their access rules by left join so folders without rules still appear.
 			var q = new Query()
@@ -120,8 +119,7 @@ namespace QuaraNo.Cms.FileStorage.Common
 			q = q.AddGroupingAndFields(projector);
 			var res = projector.Merge(entityHelper, q);
 
-			var container = new FileStorageNodeContainer(settings).Fill(res, GetTopLevelPermissions(entityHelper));
-			return container;
+			return new FileStorageNodeContainer(Settings).Fill(res, GetTopLevelPermissions(entityHelper));
 		}
 
 		/// <summary>
@@ -136,8 +134,7 @@ namespace QuaraNo.Cms.FileStorage.Common
 
 			var projector = EntityProjector<FileStorageNodeAccess>.CreateFromModel();
 			q = q.AddGroupingAndFields(projector);
-			var res = projector.Merge(entityHelper, q);
-			return res;
+			return projector.Merge(entityHelper, q);
 		}
 		#endregion
 	}

@@ -19,7 +19,7 @@ namespace QuaraNo.Cms.FileStorage.Views
         public override Task ExecuteAsync()
         {
             // The layout is picked per request from the request context, not fixed in the view.
-            Layout = ((IHtmlHelper)Html).RequestContext().ViewHelper().DetectLayout();
+            Layout = Html.RequestContext().ViewHelper().DetectLayout();
             // Nothing is rendered here; only the layout is set.
             return Task.CompletedTask;
         }

@@ -72,13 +72,11 @@ namespace QuaraNo.Cms.FileStorage.Common.Nodes
             FileStorageAccess? access = null;
             foreach (var entity in permissions)
             {
-                var permission = entity.Access;
-                if (permission != null)
+                if (entity.Access != null)
                 {
-                    var inherit = entity.Inherit;
                     // Only an explicit false blocks inheritance; a null Inherit is treated as
                     // inheritable.
-                    if (inherit == false)
+                    if (entity.Inherit == false)
                     {
                         // A non-inheriting rule counts only on the node the lookup started from.
                         if (currentNode == null ||
