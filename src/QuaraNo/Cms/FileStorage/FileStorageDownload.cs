@@ -94,7 +94,7 @@ public class FileStorageDownload : DownloadRequestBase
             _activity.Error = "File not found";
 
             // A missing file answers 404 with a null result, as the method summary describes.
-            requestContext.Response.StatusCode = 404;
+            requestContext.Response.StatusCode = StatusCodes.Status404NotFound;
 
             // result
             return null;
@@ -107,7 +107,7 @@ public class FileStorageDownload : DownloadRequestBase
 
             // This also answers 404, so a caller cannot tell a missing file from any other failure
             // by status code alone.
-            requestContext.Response.StatusCode = 404;
+            requestContext.Response.StatusCode = StatusCodes.Status404NotFound;
 
             // result
             return null;
