@@ -56,8 +56,8 @@ namespace QuaraNo.Cms.FileStorage.Controllers
             {
                 if (!string.IsNullOrEmpty(path))
                 {
-                    FileStorageEntity? n = this.FileStorageService.GetDirectoryEntity(helper, this.RequestContext, path.Split("/").ToList());
-                    this.ViewBag.fkNode = n?.Id;
+                    FileStorageEntity? directory = this.FileStorageService.GetDirectoryEntity(helper, this.RequestContext, path.Split("/").ToList());
+                    this.ViewBag.fkNode = directory?.Id;
                 }
 
                 return this.View($"~/FileStorage/Views/FileStorage/FileStorage.cshtml");
@@ -115,9 +115,9 @@ namespace QuaraNo.Cms.FileStorage.Controllers
                     }
 
                     FileStorageEntity? dir = model.FkNode != null ? this.FileStorageService.GetDirectoryEntity(helper, this.RequestContext, model.FkNode) : null;
-                    var n = this.FileStorageService.AddFile(helper, this.RequestContext, dir, file);
+                    var stored = this.FileStorageService.AddFile(helper, this.RequestContext, dir, file);
 
-                    if (n == null)
+                    if (stored == null)
                     {
                         throw new System.Exception("Failed to save the file");
                     }
@@ -415,8 +415,6 @@ namespace QuaraNo.Cms.FileStorage.Controllers
             {
                 throw new InvalidRequestException();
             }
-
-            var result = this.CreateResponse<SimpleFileStorageNodeModel>();
 
             using (var helper = EntityHelper.Create())
             {

@@ -76,19 +76,19 @@ namespace QuaraNo.Cms.FileStorage.Common.Nodes
 		/// </summary>
 		public List<FileStorageNode> GetPath(uint fkNode)
 		{
-			if (!NodesById.TryGetValue(fkNode, out var cfg))
+			if (!NodesById.TryGetValue(fkNode, out var relation))
 			{
 				throw new NodeNotFoundException();
 			}
 
-			var level = new List<FileStorageNode>();
-			for (var node = cfg; node != null; node = node.ParentNode)
+			var path = new List<FileStorageNode>();
+			for (var node = relation; node != null; node = node.ParentNode)
 			{
-				level.Add(node.Node);
+				path.Add(node.Node);
 			}
 
-			level.Reverse();
-			return level;
+			path.Reverse();
+			return path;
 		}
 
 		#region Internal
